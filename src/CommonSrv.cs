@@ -59,23 +59,23 @@ namespace SJZD
             //建立Dao层实例
             cmd = new Commands(config);
         }
-        public static void DelRecord(string sql)
+        public static void DelRecord(string sql, params object[] values)
         {
             // Every helper shares the single config and cmd built in the static constructor.
-            cmd.ExecuteNonQuery(config,sql);
+            cmd.ExecuteNonQuery(config, sql, values);
         }
-        public static void AddRecord(string sql)
+        public static void AddRecord(string sql, params object[] values)
         {
-            cmd.ExecuteNonQuery(config, sql);
+            cmd.ExecuteNonQuery(config, sql, values);
         }
-        public static DataSet GetRecord(string sql)
+        public static DataSet GetRecord(string sql, params object[] values)
         {
-            DataSet ds = cmd.ExecuteQuery(config, sql);
+            DataSet ds = cmd.ExecuteQuery(config, sql, values);
             return ds;
         }
-        public static void ModifyRecord(string sql)
+        public static void ModifyRecord(string sql, params object[] values)
         {
-            cmd.ExecuteNonQuery(config,sql);
+            cmd.ExecuteNonQuery(config, sql, values);
         }
     }
 }

@@ -178,7 +178,7 @@ namespace SJZD
                             {
                                 dv.Visible = false;
                             }
-                            else
+                            else if (Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value) != -1)
                             {
                                 dv.Width = Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value);
                             }
@@ -194,7 +194,7 @@ namespace SJZD
                             {
                                 dv.Visible = false;
                             }
-                            else
+                            else if (Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value) != -1)
                             {
                                 dv.Width = Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value);
                             }
