@@ -70,7 +70,7 @@ namespace SJZD
         /// </summary>
         private void LoadData()
         {
-            dgvFields.DataSource = CommonSrv.GetRecord("select CODE,GROUPNAME,DISPLAYWIDTH,DISPLAYNAME from LZ_Field_Set").Tables[0];
+            dgvFields.DataSource = new DataHelper().GetData("");
         }
         /// <summary>
         /// 选中行的值放到文本框中
@@ -81,10 +81,11 @@ namespace SJZD
             {
                 return;
             }
-            txtCode.Text = dgvFields.CurrentRow.Cells["CODE"].Value.ToString();
-            txtGroupName.Text = dgvFields.CurrentRow.Cells["GROUPNAME"].Value.ToString();
-            txtDisplayWidth.Text = dgvFields.CurrentRow.Cells["DISPLAYWIDTH"].Value.ToString();
-            txtDisplayName.Text = dgvFields.CurrentRow.Cells["DISPLAYNAME"].Value.ToString();
+            LZ_Field_SetEntity field = (LZ_Field_SetEntity)dgvFields.CurrentRow.DataBoundItem;
+            txtCode.Text = field.Code;
+            txtGroupName.Text = field.GroupName;
+            txtDisplayWidth.Text = field.DisplayWidth.ToString();
+            txtDisplayName.Text = field.DisplayName;
         }
         /// <summary>
         /// 检查后保存，并更新FIELD版本号，使FileName.xml重新生成
