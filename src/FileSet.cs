@@ -153,9 +153,8 @@ namespace SJZD
             XmlNodeList list;
             if (!IsSameVersion())
             {
-                // Unlike the other two methods, the rebuild here passes groupName to
-                // DataHelper.GetData.
-                ReLoadDown(groupName);
+                // Like the other two methods, the shared file is rebuilt with every group.
+                ReLoadDown();
             }
             if (xd == null)
             {

@@ -95,7 +95,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J3_HeaterAndHide_SetsWidthThenHeader_AndLeavesMinusOneWidth()
+        public void J3_HeaterAndHide_SetsWidthThenHeader_LeavesMinusOneWidth_AndCachesEveryGroup()
         {
             DataGridView dg = Grid("USER_ID", "USER_NAME", "PWD");
             int width = dg.Columns["PWD"].Width;
@@ -104,6 +104,10 @@ namespace SJZD.Tests
             Assert.Equal(80, dg.Columns[0].Width);
             Assert.False(dg.Columns[1].Visible);
             Assert.Equal(width, dg.Columns[2].Width);
+
+            DataGridView other = Grid("MEMO");
+            new FileSet().HeaterAndHide("other", other);
+            Assert.Equal("备注", other.Columns[0].HeaderText);
 
             DataGridView all = Grid("PWD");
             new FileSet().HeaterAndHide("", all);
