@@ -13,7 +13,7 @@ using Xunit;
 namespace SJZD.Tests
 {
     /// <summary>
-    /// The jobs J1-J6 through the commands and FileSet, on a real grid and the database made from
+    /// The jobs through the commands and FileSet, on a real grid and the database made from
     /// src/Schema.sql. Each test starts from a new database and no FileName.xml.
     /// </summary>
     public class JobTests
@@ -67,7 +67,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J1_ChangeShowHeader_RenamesTheGroupsColumns_OrAllWithNoGroup()
+        public void ChangeShowHeader_RenamesTheGroupsColumns_OrAllWithNoGroup()
         {
             DataGridView dg = Grid("USER_ID", "USER_NAME", "PWD", "MEMO");
             Run("ChangeShowHeaderCommand", "users", dg);
@@ -79,7 +79,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J2_AutoHideColumns_HidesOnZero_SetsWidth_LeavesMinusOne()
+        public void AutoHideColumns_HidesOnZero_SetsWidth_LeavesMinusOne()
         {
             DataGridView dg = Grid("USER_ID", "USER_NAME", "PWD", "MEMO");
             int width = dg.Columns["PWD"].Width;
@@ -95,7 +95,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J3_HeaterAndHide_SetsWidthThenHeader_LeavesMinusOneWidth_AndCachesEveryGroup()
+        public void HeaterAndHide_SetsWidthThenHeader_LeavesMinusOneWidth_AndCachesEveryGroup()
         {
             DataGridView dg = Grid("USER_ID", "USER_NAME", "PWD");
             int width = dg.Columns["PWD"].Width;
@@ -116,7 +116,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J4_Cache_IsRebuiltOnlyWhenTheVersionDiffers_OrOnReLoadDown()
+        public void Cache_IsRebuiltOnlyWhenTheVersionDiffers_OrOnReLoadDown()
         {
             Run("ChangeShowHeaderCommand", "users", Grid("USER_ID"));
             CommonSrv.ModifyRecord("update LZ_Field_Set set DISPLAYNAME=@p0 where CODE=@p1", "编号", "USER_ID");
@@ -140,7 +140,7 @@ namespace SJZD.Tests
         }
 
         [Fact]
-        public void J5_FieldManager_RefusesBadInput_AddsModifiesDeletes_AndMovesTheVersion()
+        public void FieldManager_RefusesBadInput_AddsModifiesDeletes_AndMovesTheVersion()
         {
             RightManager.RightInfo = new RightInfo { UserId = "tester" };
             int messages = 0;
@@ -218,7 +218,7 @@ namespace SJZD.Tests
         [Theory]
         [InlineData("Oracle", "Data Source=x.db", "DbHelperProvider")]
         [InlineData("Sqlite", "", "MainConnectionString")]
-        public void J6_CommonSrv_StopsWithItsOwnMessageOnBadSettings(string provider, string connection, string named)
+        public void CommonSrv_StopsWithItsOwnMessageOnBadSettings(string provider, string connection, string named)
         {
             string config = Path.GetTempFileName();
             File.WriteAllText(config, "<configuration><appSettings><add key='DbHelperProvider' value='" + provider
