@@ -213,8 +213,7 @@ namespace SJZD
         /// <param name="filePath">文件路径</param>
         private void CreateXml(string groupName, string filePath)
         {
-            string strPath = filePath;
-            FileInfo file = new FileInfo(strPath);
+            FileInfo file = new FileInfo(filePath);
             // Writes only when the file is absent, which is why ReLoadDown deletes it first.
             if (!file.Exists)
             {
@@ -226,7 +225,7 @@ namespace SJZD
                 sw.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
                 sw.WriteLine("<FIELDS></FIELDS>");
                 sw.Close();
-                List<LZ_Field_SetEntity> dataTable = dh.GetData(groupName); //获取数据库中的数据表
+                List<LZ_Field_SetEntity> fields = dh.GetData(groupName); //获取数据库中的数据表
                 xd = new XmlDocument();
                 xd.XmlResolver = null;
                 xd.Load(filePath);
@@ -236,18 +235,18 @@ namespace SJZD
                 list[0].Attributes.Append(xd.CreateAttribute("VERSION")); 
                 // IsSameVersion later compares this VERSION with the database value.
                 list[0].Attributes["VERSION"].Value = dh.GetVersion("FIELD");  
-                foreach (LZ_Field_SetEntity pair in dataTable)  
+                foreach (LZ_Field_SetEntity field in fields)  
                 {
                     XmlElement element = xd.CreateElement("FIELD");
                     element.Attributes.Append(xd.CreateAttribute("CODE"));
-                    element.Attributes["CODE"].Value = pair.Code;
+                    element.Attributes["CODE"].Value = field.Code;
                     element.Attributes.Append(xd.CreateAttribute("GROUPNAME"));
-                    element.Attributes["GROUPNAME"].Value = pair.GroupName;
+                    element.Attributes["GROUPNAME"].Value = field.GroupName;
                     element.Attributes.Append(xd.CreateAttribute("DISPALYWIDTH"));
                     // Every row must have DisplayWidth set, because .Value on a null one throws.
-                    element.Attributes["DISPALYWIDTH"].Value = pair.DisplayWidth.Value.ToString();
+                    element.Attributes["DISPALYWIDTH"].Value = field.DisplayWidth.Value.ToString();
                     element.Attributes.Append(xd.CreateAttribute("DISPLAYNAME"));
-                    element.Attributes["DISPLAYNAME"].Value = pair.DisplayName.ToString();
+                    element.Attributes["DISPLAYNAME"].Value = field.DisplayName.ToString();
                     list[0].AppendChild(element);   
                 }
                 xd.AppendChild(list[0]);
