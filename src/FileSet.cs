@@ -46,7 +46,7 @@ namespace SJZD
                 {
                     if (string.IsNullOrEmpty(groupName))  //如果名称为空，那么转换所有的列的Name
                     {
-                        if (node.Attributes["CODE"].Value.ToString().Trim().ToLower() == dv.HeaderText.Trim().ToLower())
+                        if (node.Attributes["CODE"].Value.Trim().ToLower() == dv.HeaderText.Trim().ToLower())
                         {
 
                             // An empty DISPLAYNAME keeps the current header.
@@ -59,7 +59,7 @@ namespace SJZD
                     {
                         // Only the attribute is trimmed and lowered, not groupName. A group
                         // therefore matches only when passed in lower case without outer spaces.
-                        if (node.Attributes["CODE"].Value.ToString().Trim().ToLower() == dv.HeaderText.Trim().ToLower() && node.Attributes["GROUPNAME"].Value.ToString().Trim().ToLower() == groupName)
+                        if (node.Attributes["CODE"].Value.Trim().ToLower() == dv.HeaderText.Trim().ToLower() && node.Attributes["GROUPNAME"].Value.Trim().ToLower() == groupName)
                         {
 
                             dv.HeaderText = string.IsNullOrEmpty(node.Attributes["DISPLAYNAME"].Value) ? dv.HeaderText : node.Attributes["DISPLAYNAME"].Value;
@@ -96,7 +96,7 @@ namespace SJZD
                 {
                     if (string.IsNullOrEmpty(groupName))   //如果组名为空那么直接按列名转换
                     {
-                        if(node.Attributes["CODE"].Value.ToString().Trim().ToLower()==dv.HeaderText.Trim().ToLower())
+                        if(node.Attributes["CODE"].Value.Trim().ToLower()==dv.HeaderText.Trim().ToLower())
                         {
                             // DISPALYWIDTH rules: -1 leaves the column unchanged, 0 hides it, and
                             // any other number becomes the width, so "120" sets Width 120. A
@@ -118,7 +118,7 @@ namespace SJZD
                     }
                     else
                     {
-                        if(node.Attributes["CODE"].Value.ToString().Trim().ToLower()==dv.HeaderText.Trim().ToLower() &&node.Attributes["GROUPNAME"].Value.ToString().Trim().ToLower()==groupName )
+                        if(node.Attributes["CODE"].Value.Trim().ToLower()==dv.HeaderText.Trim().ToLower() &&node.Attributes["GROUPNAME"].Value.Trim().ToLower()==groupName )
                         {
                             if (Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value) == -1)
                             {
@@ -169,7 +169,7 @@ namespace SJZD
                 {
                     if (string.IsNullOrEmpty(groupName))
                     {
-                        if (node.Attributes["CODE"].Value.ToString().Trim().ToLower() == dv.HeaderText.Trim().ToLower())
+                        if (node.Attributes["CODE"].Value.Trim().ToLower() == dv.HeaderText.Trim().ToLower())
                         {
                             // Width or visibility is applied first and then the header is renamed,
                             // all from the same matching node.
@@ -187,7 +187,7 @@ namespace SJZD
                     }
                     else
                     {
-                        if (node.Attributes["CODE"].Value.ToString().Trim().ToLower() == dv.HeaderText.Trim().ToLower() && node.Attributes["GROUPNAME"].Value.ToString().Trim().ToLower() == groupName)
+                        if (node.Attributes["CODE"].Value.Trim().ToLower() == dv.HeaderText.Trim().ToLower() && node.Attributes["GROUPNAME"].Value.Trim().ToLower() == groupName)
                         {
                             if (Convert.ToInt32(node.Attributes["DISPALYWIDTH"].Value) == 0)
                             {
@@ -246,7 +246,7 @@ namespace SJZD
                     // Every row must have DisplayWidth set, because .Value on a null one throws.
                     element.Attributes["DISPALYWIDTH"].Value = field.DisplayWidth.Value.ToString();
                     element.Attributes.Append(xd.CreateAttribute("DISPLAYNAME"));
-                    element.Attributes["DISPLAYNAME"].Value = field.DisplayName.ToString();
+                    element.Attributes["DISPLAYNAME"].Value = field.DisplayName;
                     list[0].AppendChild(element);   
                 }
                 xd.AppendChild(list[0]);
