@@ -23,8 +23,8 @@ namespace SJZD
             {
                 foreach (KeyValuePair<string, DataGridView> OwnerPair in OwnerDic)
                 {
-                   IFileSet idata = new FileSet();
-                   idata.ChangeShowHeader(OwnerPair.Key, OwnerPair.Value);
+                   IFileSet fileSet = new FileSet();
+                   fileSet.ChangeShowHeader(OwnerPair.Key, OwnerPair.Value);
                    // Only the first pair enumerated is handled. Its key is used as the group name.
                    break;
                 }
