@@ -70,8 +70,7 @@ namespace SJZD
         }
         public static DataSet GetRecord(string sql, params object[] values)
         {
-            DataSet ds = cmd.ExecuteQuery(config, sql, values);
-            return ds;
+            return cmd.ExecuteQuery(config, sql, values);
         }
         public static void ModifyRecord(string sql, params object[] values)
         {
